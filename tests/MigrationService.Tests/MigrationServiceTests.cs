@@ -31,9 +31,9 @@ namespace CylaTia.Migration.Tests
 
         private string QueueTask(string sState, string sName, string sSource)
         {
-            string sFolder = Directory.CreateDirectory(Path.Combine(sQueuePath, sState)).FullName;
-            File.WriteAllLines(Path.Combine(sFolder, sName), new[] { sSource, Path.Combine(sQueuePath, sName + "-destination") });
-            return Path.Combine(sQueuePath, sName + "-destination");
+            string sDestination = Path.Combine(sQueuePath, sName + "-destination");
+            File.WriteAllLines(Path.Combine(Directory.CreateDirectory(Path.Combine(sQueuePath, sState)).FullName, sName), new[] { sSource, sDestination });
+            return sDestination;
         }
 
         private string SourceWithData()
