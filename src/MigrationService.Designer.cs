@@ -29,11 +29,10 @@ namespace CylaTia.Migration
         [System.Diagnostics.DebuggerNonUserCode()]
         public static void Main()
         {
-            MigrationService destination;
             if (System.Environment.UserInteractive)
             {
-                destination = new MigrationService();
-                destination.DoStart();
+                var oService = new MigrationService();
+                oService.DoStart();
                 while (true)
                     System.Threading.Thread.Sleep(10000);
             }
