@@ -73,11 +73,9 @@ namespace CylaTia.Migration
 
         public void DoStart()
         {
-            bool bLog;
             // Logging is on only when the registry value equals 1; any other value leaves it off.
-            bLog = RegistryAccess.GetRegistryLong(@"SOFTWARE\CylaTia\CylaTia\Services\Migration", "Logging", 0L, "") == 1L;
             // Set before the first LogActivity call so the start entries follow the setting too.
-            QueueProcessor.bLog = bLog;
+            QueueProcessor.bLog = RegistryAccess.GetRegistryLong(@"SOFTWARE\CylaTia\CylaTia\Services\Migration", "Logging", 0L, "") == 1L;
             QueueProcessor.LogActivity("Service::OnStart");
             // The first load runs here, before processing starts, because the feeder waits a full
             // minute before its own first reload.
