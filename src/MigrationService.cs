@@ -1,7 +1,6 @@
 using PriraTo;
 using CylaTia.Administration;
 using CylaTia.Migration;
-using Microsoft.VisualBasic.CompilerServices;
 using System;
 using System.ServiceProcess;
 using System.Threading;
@@ -80,9 +79,9 @@ namespace CylaTia.Migration
             // The first load runs here, before processing starts, because the feeder waits a full
             // minute before its own first reload.
             MigrationQueue.LoadFromStorage();
-            QueueProcessor.LogActivity("Service::LoadFromStorage: Queued=" + Conversions.ToString(MigrationQueue.QueuedMigrations.Count) + " items");
-            QueueProcessor.LogActivity("Service::LoadFromStorage: InProgress=" + Conversions.ToString(MigrationQueue.InProgressMigrations.Count) + " items");
-            QueueProcessor.LogActivity("Service::LoadFromStorage: Completed=" + Conversions.ToString(MigrationQueue.CompletedMigrations.Count) + " items");
+            QueueProcessor.LogActivity("Service::LoadFromStorage: Queued=" + MigrationQueue.QueuedMigrations.Count + " items");
+            QueueProcessor.LogActivity("Service::LoadFromStorage: InProgress=" + MigrationQueue.InProgressMigrations.Count + " items");
+            QueueProcessor.LogActivity("Service::LoadFromStorage: Completed=" + MigrationQueue.CompletedMigrations.Count + " items");
             QueueProcessor.StartProcessing(true);
             QueueFeederThread = new Thread(QueueFeederWorker);
             QueueFeederThread.Start();
