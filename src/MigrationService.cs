@@ -1,6 +1,5 @@
 using PriraTo;
 using CylaTia.Administration;
-using CylaTia.Migration;
 using System;
 using System.ServiceProcess;
 using System.Threading;
