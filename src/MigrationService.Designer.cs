@@ -13,7 +13,7 @@ namespace CylaTia.Migration
         {
             try
             {
-                if (((disposing) && (components is not null)))
+                if (disposing && components is not null)
                 {
                     components.Dispose();
                 }

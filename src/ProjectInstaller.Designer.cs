@@ -15,7 +15,7 @@ namespace CylaTia.Migration
         {
             try
             {
-                if (((disposing) && (components is not null)))
+                if (disposing && components is not null)
                 {
                     components.Dispose();
                 }
